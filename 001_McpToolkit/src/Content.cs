@@ -1,0 +1,10 @@
+using System.Text.Json.Serialization;
+
+namespace McpToolkit;
+
+/// <summary>
+/// Base class for content types.
+/// </summary>
+public class Content
+{
+}

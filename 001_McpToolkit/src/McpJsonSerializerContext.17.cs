@@ -1,0 +1,5 @@
+using McpToolkit.JsonRpc;
+
+namespace McpToolkit;
+
+public partial class McpJsonSerializerContext;

@@ -1,0 +1,10 @@
+using System.Text.Json.Serialization;
+
+namespace McpToolkit;
+
+/// <summary>
+/// Base notification parameters.
+/// </summary>
+public class NotificationParams
+{
+}
