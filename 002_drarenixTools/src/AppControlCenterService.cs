@@ -87,6 +87,108 @@ public sealed class ErrorResponse
     public string Error { get; set; } = "";
 }
 
+/// <summary>
+/// The app sub-object of the v1.1.0 notification response.
+/// </summary>
+public sealed class AppInfo
+{
+    [JsonPropertyName("id")]
+    public int Id { get; set; }
+
+    [JsonPropertyName("name")]
+    public string Name { get; set; } = "";
+}
+
+/// <summary>
+/// Notification item of the older shape, which carries `date`.
+/// </summary>
+public sealed class NotificationItem
+{
+    [JsonPropertyName("id")]
+    public int Id { get; set; }
+
+    [JsonPropertyName("date")]
+    public string Date { get; set; } = "";
+
+    [JsonPropertyName("text")]
+    public string Text { get; set; } = "";
+}
+
+/// <summary>
+/// Site-wide Message of the Day.
+/// </summary>
+public sealed class MotdResult
+{
+    public string Text { get; set; } = "";
+    public string? Url { get; set; }
+}
+
+/// <summary>
+/// Request for POST /telemetry/event.
+/// </summary>
+public sealed class TelemetryEventRequest
+{
+    [JsonPropertyName("app")]
+    public string App { get; set; } = "";
+
+    [JsonPropertyName("event")]
+    public string Event { get; set; } = "";
+
+    [JsonPropertyName("level")]
+    public string Level { get; set; } = "info";
+
+    [JsonPropertyName("properties")]
+    public Dictionary<string, string> Properties { get; set; } = new();
+
+    [JsonPropertyName("app_version")]
+    public string AppVersion { get; set; } = "";
+
+    [JsonPropertyName("os")]
+    public string Os { get; set; } = "";
+
+    [JsonPropertyName("session_id")]
+    public string SessionId { get; set; } = "";
+}
+
+/// <summary>
+/// Request for POST /telemetry/exception.
+/// </summary>
+public sealed class TelemetryExceptionRequest
+{
+    [JsonPropertyName("app")]
+    public string App { get; set; } = "";
+
+    [JsonPropertyName("exception_type")]
+    public string ExceptionType { get; set; } = "";
+
+    [JsonPropertyName("message")]
+    public string Message { get; set; } = "";
+
+    [JsonPropertyName("stack_trace")]
+    public string StackTrace { get; set; } = "";
+
+    [JsonPropertyName("properties")]
+    public Dictionary<string, string> Properties { get; set; } = new();
+
+    [JsonPropertyName("app_version")]
+    public string AppVersion { get; set; } = "";
+
+    [JsonPropertyName("os")]
+    public string Os { get; set; } = "";
+
+    [JsonPropertyName("session_id")]
+    public string SessionId { get; set; } = "";
+}
+
+/// <summary>
+/// Response for POST /telemetry/event and /telemetry/exception.
+/// </summary>
+public sealed class TelemetryAckResponse
+{
+    [JsonPropertyName("success")]
+    public bool Success { get; set; }
+}
+
 #endregion
 
 /// <summary>
