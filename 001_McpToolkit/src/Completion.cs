@@ -50,6 +50,25 @@ public class CompleteArgument
 /// </summary>
 public class Reference
 {
+    /// <summary>
+    /// The reference type: "ref/prompt" or "ref/resource".
+    /// </summary>
+    [JsonPropertyName("type")]
+    public required string Type { get; init; }
+
+    /// <summary>
+    /// The URI or URI template of the resource, for a resource reference.
+    /// </summary>
+    [JsonPropertyName("uri")]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public string? Uri { get; init; }
+
+    /// <summary>
+    /// The name of the prompt or prompt template, for a prompt reference.
+    /// </summary>
+    [JsonPropertyName("name")]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public string? Name { get; init; }
 }
 
 /// <summary>

@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace McpToolkit;
@@ -7,4 +8,10 @@ namespace McpToolkit;
 /// </summary>
 public class NotificationParams
 {
+    /// <summary>
+    /// Notification metadata.
+    /// </summary>
+    [JsonPropertyName("_meta")]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public JsonElement? Meta { get; init; }
 }

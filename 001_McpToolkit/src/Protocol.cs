@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace McpToolkit;
@@ -30,6 +31,7 @@ public class RequestParamsMetadata
 /// <summary>
 /// A progress token, used to associate progress notifications with the original request.
 /// </summary>
+[JsonConverter(typeof(ProgressTokenConverter))]
 public class ProgressToken
 {
     /// <summary>
@@ -71,6 +73,118 @@ public class ProgressToken
     /// Token value as integer.
     /// </summary>
     public long? IntValue { get; }
+}
+
+/// <summary>
+/// Writes a <see cref="ProgressToken"/> as the plain JSON string or number the protocol sends, and reads it back.
+/// </summary>
+public sealed class ProgressTokenConverter : JsonConverter<ProgressToken>
+{
+    /// <inheritdoc />
+    public override ProgressToken Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) =>
+        reader.TokenType switch
+        {
+            JsonTokenType.String => ProgressToken.From(reader.GetString()!),
+            JsonTokenType.Number => ProgressToken.From(reader.GetInt64()),
+            _ => throw new JsonException("A progress token must be a string or an integer."),
+        };
+
+    /// <inheritdoc />
+    public override void Write(Utf8JsonWriter writer, ProgressToken value, JsonSerializerOptions options)
+    {
+        if (value.StringValue is string text)
+        {
+            writer.WriteStringValue(text);
+        }
+        else
+        {
+            writer.WriteNumberValue(value.IntValue.GetValueOrDefault());
+        }
+    }
+}
+
+/// <summary>
+/// A uniquely identifying ID for a request in JSON-RPC: a string or an integer.
+/// </summary>
+[JsonConverter(typeof(RequestIdConverter))]
+public class RequestId
+{
+    /// <summary>
+    /// Creates an ID with a string value.
+    /// </summary>
+    private RequestId(string value) => StringValue = value;
+
+    /// <summary>
+    /// Creates an ID with an integer value.
+    /// </summary>
+    private RequestId(long value) => IntValue = value;
+
+    /// <summary>
+    /// String ID value
+    /// </summary>
+    public static RequestId From(string value) => new(value);
+
+    /// <summary>
+    /// Integer ID value
+    /// </summary>
+    public static RequestId From(long value) => new(value);
+
+    /// <summary>
+    /// ID value as string.
+    /// </summary>
+    public string? StringValue { get; }
+
+    /// <summary>
+    /// ID value as integer.
+    /// </summary>
+    public long? IntValue { get; }
+}
+
+/// <summary>
+/// Writes a <see cref="RequestId"/> as the plain JSON string or number the protocol sends, and reads it back.
+/// </summary>
+public sealed class RequestIdConverter : JsonConverter<RequestId>
+{
+    /// <inheritdoc />
+    public override RequestId Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) =>
+        reader.TokenType switch
+        {
+            JsonTokenType.String => RequestId.From(reader.GetString()!),
+            JsonTokenType.Number => RequestId.From(reader.GetInt64()),
+            _ => throw new JsonException("A request ID must be a string or an integer."),
+        };
+
+    /// <inheritdoc />
+    public override void Write(Utf8JsonWriter writer, RequestId value, JsonSerializerOptions options)
+    {
+        if (value.StringValue is string text)
+        {
+            writer.WriteStringValue(text);
+        }
+        else
+        {
+            writer.WriteNumberValue(value.IntValue.GetValueOrDefault());
+        }
+    }
+}
+
+/// <summary>
+/// The sender or recipient of messages and data in a conversation.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter<Role>))]
+public enum Role
+{
+    /// <summary>
+    /// The user.
+    /// </summary>
+    [JsonStringEnumMemberName("user")]
+    User,
+
+    /// <summary>
+    /// The assistant.
+    /// </summary>
+    [JsonStringEnumMemberName("assistant")]
+    Assistant,
 }
 
 /// <summary>

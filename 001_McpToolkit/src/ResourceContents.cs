@@ -11,7 +11,7 @@ namespace McpToolkit
     /// This type can represent either text or binary data.
     /// Check the <see cref="MimeType"/> to determine how to interpret the content.
     /// </remarks>
-    public record ResourceContents
+    public partial class ResourceContents
     {
         /// <summary>
         /// Gets the URI of this resource.

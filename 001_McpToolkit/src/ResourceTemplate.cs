@@ -5,7 +5,7 @@ namespace McpToolkit
     /// <summary>
     /// A known resource that the server is capable of reading.
     /// </summary>
-    public sealed record ResourceTemplate
+    public sealed partial class ResourceTemplate
     {
         /// <summary>
         /// Gets a URI template (according to RFC 6570) that can be used to construct resource URIs.

@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace McpToolkit;
 
 /// <summary>A known resource that the server is capable of reading.</summary>
-public sealed class Resource
+public sealed partial class Resource
 {
     /// <summary>The URI of this resource.</summary>
     [JsonPropertyName("uri")]
@@ -36,24 +36,6 @@ public sealed class Resource
 }
 
 /// <summary>The contents of a specific resource or sub-resource.</summary>
-public class ResourceContents
+public partial class ResourceContents
 {
-    /// <summary>Gets or sets the URI of this resource.</summary>
-    [JsonPropertyName("uri")]
-    public required string Uri { get; init; }
-
-    /// <summary>Gets or sets the MIME type.</summary>
-    [JsonPropertyName("mimeType")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? MimeType { get; init; }
-
-    /// <summary>Gets or sets the text contents (for text resources).</summary>
-    [JsonPropertyName("text")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Text { get; init; }
-
-    /// <summary>Gets or sets the base64-encoded blob contents (for binary resources).</summary>
-    [JsonPropertyName("blob")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Blob { get; init; }
 }

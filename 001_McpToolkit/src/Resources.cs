@@ -5,14 +5,14 @@ namespace McpToolkit;
 /// <summary>
 /// Base class for resource contents.
 /// </summary>
-public class ResourceContents
+public partial class ResourceContents
 {
 }
 
 /// <summary>
 /// Represents a known resource that the server is capable of reading.
 /// </summary>
-public class Resource
+public partial class Resource
 {
 }
 
@@ -60,18 +60,14 @@ public class ListResourcesResult : PaginatedResult
 /// <summary>
 /// Notification parameters for resource updates.
 /// </summary>
-public class ResourceUpdatedNotificationParams : NotificationParams
+public partial class ResourceUpdatedNotificationParams : NotificationParams
 {
-    /// <summary>
-    /// The URI of the resource that has been updated.
-    /// </summary>
-    public required string Uri { get; set; }
 }
 
 /// <summary>
 /// A resource template for dynamic resources.
 /// </summary>
-public class ResourceTemplate
+public partial class ResourceTemplate
 {
 }
 

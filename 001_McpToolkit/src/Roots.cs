@@ -7,6 +7,18 @@ namespace McpToolkit;
 /// </summary>
 public class Root
 {
+    /// <summary>
+    /// The URI identifying the root. This must start with file:// for now.
+    /// </summary>
+    [JsonPropertyName("uri")]
+    public required string Uri { get; init; }
+
+    /// <summary>
+    /// An optional name for the root.
+    /// </summary>
+    [JsonPropertyName("name")]
+    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+    public string? Name { get; init; }
 }
 
 /// <summary>

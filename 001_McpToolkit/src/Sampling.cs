@@ -126,3 +126,28 @@ public class ModelHint
     /// </summary>
     public string? Name { get; set; }
 }
+
+/// <summary>
+/// Which MCP servers' context to include in a sampling request.
+/// </summary>
+[JsonConverter(typeof(JsonStringEnumConverter<IncludeContext>))]
+public enum IncludeContext
+{
+    /// <summary>
+    /// No context.
+    /// </summary>
+    [JsonStringEnumMemberName("none")]
+    None,
+
+    /// <summary>
+    /// Context from the server that sent the request.
+    /// </summary>
+    [JsonStringEnumMemberName("thisServer")]
+    ThisServer,
+
+    /// <summary>
+    /// Context from all servers the client is connected to.
+    /// </summary>
+    [JsonStringEnumMemberName("allServers")]
+    AllServers,
+}

@@ -10,6 +10,7 @@ public abstract class JsonRpcMessage
     /// <summary>
     /// JSON-RPC version. Always "2.0".
     /// </summary>
+    [JsonPropertyName("jsonrpc")]
     public string JsonRpc { get; set; } = "2.0";
 }
 
