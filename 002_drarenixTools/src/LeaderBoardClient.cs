@@ -268,3 +268,39 @@ public sealed class LeaderboardClient
     }
   }
 }
+
+/// <summary>
+/// Reply to a score submission: the player's rank and best score under that score key.
+/// </summary>
+public sealed class ScoreSubmissionResult
+{
+  public int Rank { get; set; }
+  public long BestScore { get; set; }
+}
+
+/// <summary>
+/// One score key's ranking, best first.
+/// </summary>
+public sealed class ScoreLeaderboardResponse
+{
+  public string ScoreKey { get; set; } = "";
+  public LeaderboardEntry[] Entries { get; set; } = Array.Empty<LeaderboardEntry>();
+}
+
+public sealed class LeaderboardEntry
+{
+  public int Rank { get; set; }
+  public string PlayerId { get; set; } = "";
+  public string DisplayName { get; set; } = "";
+  public long Score { get; set; }
+}
+
+/// <summary>
+/// Reply to the player-name calls; Status tells the outcome, also for the refusals that the client
+/// returns instead of throwing.
+/// </summary>
+public sealed class PlayerNameClaimResult
+{
+  public string Status { get; set; } = "";
+  public string Message { get; set; } = "";
+}
