@@ -155,10 +155,10 @@ public sealed partial class ControlCenter
     }
 
     /// <summary>Application Insights ingestion: newline-delimited JSON, gzip-compressed or plain.</summary>
-    private async Task<IResult> IngestAsync(HttpContext context)
+    private async Task<IResult> IngestAsync(HttpRequest request)
     {
-        Stream body = context.Request.Body;
-        if (context.Request.Headers.ContentEncoding.ToString().Contains("gzip", StringComparison.OrdinalIgnoreCase))
+        Stream body = request.Body;
+        if (request.Headers.ContentEncoding.ToString().Contains("gzip", StringComparison.OrdinalIgnoreCase))
             body = new GZipStream(body, CompressionMode.Decompress);
         var lines = (await new StreamReader(body).ReadToEndAsync())
             .Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
