@@ -83,7 +83,9 @@ public class AsyncObservableCollectionTests
             collection.Add(1);
             Assert.Single(raisedOn);
 
-            Task.Run(() => collection.Add(2)).Wait();
+            var other = new Thread(() => collection.Add(2));
+            other.Start();
+            other.Join();
             Assert.Single(raisedOn);
             Assert.NotEmpty(context.Posted);
 

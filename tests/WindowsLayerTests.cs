@@ -1,4 +1,5 @@
 using drarenix.Tools;
+using drarenix.Tools.Storage;
 using drarenix.Tools.Sync;
 
 namespace drarenix.Tests;
@@ -102,6 +103,25 @@ public class CredentialVaultStoreTests
         Assert.Null(await store.LoadAsync());
         await store.ClearAsync();
         Assert.Null(await store.LoadAsync());
+    }
+
+    [Fact]
+    public async Task StorageCredentialStoreKeepsOneStatePerOwner()
+    {
+        var store = new StorageCredentialStore();
+        var expires = new DateTime(2027, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+        await store.StoreOwnerStateAsync("ann", new StorageOwnerState { OwnerId = "ann", KdfSalt = [1, 2, 3], KdfIterations = 1000, StorageToken = "s1", StorageTokenExpiresAt = expires });
+        await store.StoreOwnerStateAsync("ann", new StorageOwnerState { OwnerId = "ann", KdfSalt = [1, 2, 3], KdfIterations = 1000, StorageToken = "s2", StorageTokenExpiresAt = expires });
+        await store.StoreOwnerStateAsync("bob", new StorageOwnerState { OwnerId = "bob", KdfSalt = [9], KdfIterations = 5 });
+
+        var ann = await new StorageCredentialStore().LoadOwnerStateAsync("ann");
+        Assert.Equal(("ann", 1000, "s2", (DateTime?)expires), (ann!.OwnerId, ann.KdfIterations, ann.StorageToken, ann.StorageTokenExpiresAt));
+        Assert.Equal([1, 2, 3], ann.KdfSalt);
+
+        await store.DeleteOwnerStateAsync("ann");
+        Assert.Null(await store.LoadOwnerStateAsync("ann"));
+        Assert.Equal(5, (await store.LoadOwnerStateAsync("bob"))!.KdfIterations);
+        await store.DeleteOwnerStateAsync("bob");
     }
 
     [Fact]
