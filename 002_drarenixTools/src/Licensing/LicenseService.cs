@@ -46,7 +46,7 @@ public static class LicenseService
 
     // Observable state
     public static LicenseCheckState State { get; private set; } = LicenseCheckState.Unlicensed;
-    public static bool IsLicensed => State is LicenseCheckState.Valid or LicenseCheckState.OfflineWithinGrace;
+    public static bool IsLicensed => State is LicenseCheckState.Valid or LicenseCheckState.OfflineGrace;
     public static LicenseInfo? CurrentLicense { get; private set; }
     public static event Action<LicenseCheckState>? StateChanged;
 
@@ -90,6 +90,17 @@ public static class LicenseService
         await _gate.WaitAsync();
         try
         {
+            if (!_stateLoaded)
+            {
+                try { _state = await store.LoadAsync(); }
+                catch (Exception ex)
+                {
+                    Logger.Log($"[License] Failed to load persisted state before activation: {ex.Message}", LogLevel.Normal);
+                    _state = null;
+                }
+                _stateLoaded = true;
+            }
+
             // Reuses the existing device id, so re-activating on the same machine does not claim a
             // second device slot on the server.
             var deviceId = _state?.DeviceId ?? SyncCryptography.GenerateDeviceId();
@@ -190,7 +201,7 @@ public static class LicenseService
             var nowUtc = Clock.GetUtcNow().UtcDateTime;
             var decision = LicensePolicy.EvaluateCache(_state, nowUtc, RevalidationInterval, ClockSkewTolerance);
 
-            if (decision == CacheDecision.NoActivation)
+            if (decision == CacheDecision.NoState)
             {
                 SetState(LicenseCheckState.Unlicensed);
                 return State;
@@ -341,6 +352,17 @@ public static class LicenseService
         await _gate.WaitAsync();
         try
         {
+            if (!_stateLoaded)
+            {
+                try { _state = await store.LoadAsync(); }
+                catch (Exception ex)
+                {
+                    Logger.Log($"[License] Failed to load persisted state before deactivation: {ex.Message}", LogLevel.Normal);
+                    _state = null;
+                }
+                _stateLoaded = true;
+            }
+
             // Nothing is activated, so there is nothing to release on the server; report success.
             if (_state is null) return true;
 
