@@ -1,4 +1,7 @@
+using ControlCenterStub;
 using drarenix.Tools;
+using drarenix.Tools.Consumables;
+using drarenix.Tools.Licensing;
 using drarenix.Tools.Storage;
 using drarenix.Tools.Sync;
 
@@ -103,6 +106,53 @@ public class CredentialVaultStoreTests
         Assert.Null(await store.LoadAsync());
         await store.ClearAsync();
         Assert.Null(await store.LoadAsync());
+    }
+
+    [Fact]
+    public async Task LicenseAndConsumableStoresSaveLoadAndClear()
+    {
+        var licenses = new LicenseStore();
+        var validated = new DateTime(2026, 12, 1, 8, 0, 0, DateTimeKind.Utc);
+        await licenses.SaveAsync(new LicenseState { LicenseKey = "K-1", DeviceId = "d1", AddonIds = ["pro"], LastValidatedUtc = validated });
+        var license = await new LicenseStore().LoadAsync();
+        Assert.Equal(("K-1", "d1", validated), (license!.LicenseKey, license.DeviceId, license.LastValidatedUtc));
+        Assert.Equal(["pro"], license.AddonIds);
+        await licenses.ClearAsync();
+        Assert.Null(await licenses.LoadAsync());
+
+        var wallets = new ConsumableStore();
+        var state = new ConsumableState { AccountKey = "A-1" };
+        state.Balances["gems"] = new ConsumableBalanceSnapshot { DisplayName = "Gems", UnitLabel = "gem", Balance = 7 };
+        await wallets.SaveAsync(state);
+        var wallet = await new ConsumableStore().LoadAsync();
+        Assert.Equal(("A-1", "Gems", 7), (wallet!.AccountKey, wallet.Balances["gems"].DisplayName, wallet.Balances["gems"].Balance));
+        await wallets.ClearAsync();
+        Assert.Null(await wallets.LoadAsync());
+    }
+
+    [Fact]
+    public async Task ConsumableServiceReadsItsBalanceBackFromTheVault()
+    {
+        await using var standIn = await StandIn.StartAsync();
+        standIn.UseForControlCenter();
+        var key = standIn.Center.AddConsumableAccount("ann@example.test", 1, new CreditType("gems", "Gems", "gem", 12));
+        ConsumableService.ResetForTests();
+        (ConsumableService.BaseUrl, ConsumableService.ApiKey, ConsumableService.AppId) = (standIn.Url, standIn.ApiKey, 1);
+        ConsumableService.Store = new ConsumableStore();
+        try
+        {
+            Assert.True(await ConsumableService.ActivateAsync(key));
+            Assert.Equal(ConsumableSpendOutcome.Spent, await ConsumableService.SpendAsync("gems", 5));
+            await StandIn.WaitUntil(() => new ConsumableStore().LoadAsync().Result?.Balances["gems"].Balance == 7);
+
+            ConsumableService.ResetForTests();
+            Assert.Equal(7, (await ConsumableService.GetCachedBalanceAsync("gems"))!.Balance);
+        }
+        finally
+        {
+            await ConsumableService.DeactivateAsync();
+            ConsumableService.ResetForTests();
+        }
     }
 
     [Fact]
