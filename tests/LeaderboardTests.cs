@@ -9,6 +9,7 @@ public class LeaderboardTests
     public async Task ScoresAreRankedBestFirstPerKey()
     {
         await using var standIn = await StandIn.StartAsync();
+        standIn.UseForControlCenter();
         var client = new LeaderboardClient(standIn.Url, standIn.ApiKey);
 
         Assert.Equal(1, (await client.SubmitScoreAsync("level-1", "p1", "Ann", 500)).Rank);
@@ -36,6 +37,7 @@ public class LeaderboardTests
     public async Task PlayerNamesAreClaimedAndFreedByMailedCode()
     {
         await using var standIn = await StandIn.StartAsync();
+        standIn.UseForControlCenter();
         var client = new LeaderboardClient(standIn.Url, standIn.ApiKey);
 
         Assert.Equal("verification_sent", (await client.ClaimPlayerNameAsync("p1", "Ace", "ann@example.test"))!.Status);
@@ -56,6 +58,7 @@ public class LeaderboardTests
     public async Task RepeatedWrongCodesAreCutOff()
     {
         await using var standIn = await StandIn.StartAsync();
+        standIn.UseForControlCenter();
         var client = new LeaderboardClient(standIn.Url, standIn.ApiKey);
         await client.ClaimPlayerNameAsync("p1", "Ace", "ann@example.test");
         for (var i = 0; i < 5; i++)

@@ -164,12 +164,6 @@ public sealed partial class ControlCenter
         });
     }
 
-    private static string? Bearer(HttpContext context)
-    {
-        var header = context.Request.Headers.Authorization.ToString();
-        return header.StartsWith("Bearer ", StringComparison.Ordinal) ? header["Bearer ".Length..] : null;
-    }
-
     private void MailStorageCode(string ownerId)
     {
         var code = SendCode(ownerId, "Your storage verification code");

@@ -176,17 +176,11 @@ public sealed partial class ControlCenter
         return (token, deviceId);
     }
 
-    private static string Bearer(HttpContext context)
-    {
-        var header = context.Request.Headers.Authorization.ToString();
-        return header.StartsWith("Bearer ", StringComparison.Ordinal) ? header["Bearer ".Length..] : "";
-    }
-
     /// <summary>Runs <paramref name="action"/> under the lock for the device of the bearer token; 401 unknown_device otherwise.</summary>
     private IResult WithDevice(HttpContext context, Func<SyncDevice, IResult> action)
     {
         lock (_lock)
-            return _syncDevices.TryGetValue(Bearer(context), out var device) ? action(device) : Error(401, "unknown_device");
+            return _syncDevices.TryGetValue(Bearer(context) ?? "", out var device) ? action(device) : Error(401, "unknown_device");
     }
 
     private PairingSession? LiveSession(string token) =>

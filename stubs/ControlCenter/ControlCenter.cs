@@ -182,6 +182,13 @@ public sealed partial class ControlCenter
 
     internal static string NewToken() => Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
 
+    /// <summary>The token of an <c>Authorization: Bearer</c> header, or null.</summary>
+    internal static string? Bearer(HttpContext context)
+    {
+        var header = context.Request.Headers.Authorization.ToString();
+        return header.StartsWith("Bearer ", StringComparison.Ordinal) ? header["Bearer ".Length..] : null;
+    }
+
     internal static IResult Error(int status, string code) => Results.Json(new { error = code }, statusCode: status);
 
     internal static string Str(JsonElement body, string name) =>
