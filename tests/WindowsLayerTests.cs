@@ -27,9 +27,11 @@ public class ToastNotificationServiceTests
         {
             ToastEntry? entry = null;
             Assert.Equal(1, Changes(() => entry = ToastNotificationService.Post("Saved", "All done")));
-            Assert.Same(entry, Assert.Single(ToastNotificationService.Current));
+            var before = ToastNotificationService.Current;
+            Assert.Same(entry, Assert.Single(before));
             Assert.Equal(TimeSpan.FromSeconds(5), entry!.AutoExpire);
             Assert.Equal(TimeSpan.FromSeconds(2), ToastNotificationService.Post("t", "m", autoExpire: TimeSpan.FromSeconds(2)).AutoExpire);
+            Assert.Single(before);   // a snapshot: later posts leave it as it was
             Assert.Null(ToastNotificationService.Post("t", "m", autoExpire: TimeSpan.Zero).AutoExpire);
             Assert.Null(ToastNotificationService.Post("t", "m", autoExpire: TimeSpan.FromSeconds(-1)).AutoExpire);
 

@@ -32,13 +32,11 @@ public static class ToastNotificationService
     public static event System.Action? ToastsChanged;
 
     /// <summary>
-    /// Returns a read-only view of the current toasts.  Oldest first.
+    /// Returns a read-only snapshot of the current toasts.  Oldest first.
     /// </summary>
     public static IReadOnlyList<ToastEntry> Current
     {
-        // AsReadOnly is a live view of the list rather than a snapshot, so enumerating it later is
-        // not covered by the lock.
-        get { lock (_lock) { return _toasts.AsReadOnly(); } }
+        get { lock (_lock) { return _toasts.ToArray(); } }
     }
 
     /// <summary>
