@@ -1,11 +1,14 @@
 // A host application's part: set up the logger, the stores and each service's settings, then call
 // each service once against the API (the stand-in) and print what comes back.
 //   dotnet run --project example -- http://127.0.0.1:5080 local-dev-key
+using System.Text.Json;
 using drarenix.Tools;
 using drarenix.Tools.Consumables;
 using drarenix.Tools.Licensing;
 using drarenix.Tools.Storage;
 using drarenix.Tools.Sync;
+using McpToolkit;
+using McpToolkit.JsonRpc;
 
 if (args.Length < 2)
 {
@@ -56,6 +59,17 @@ Console.WriteLine($"Storage registration of {owner}: {await StorageService.Regis
 var groupKey = $"example-group-{Guid.NewGuid():N}";
 Console.WriteLine($"Solo sync group created: {await DeviceSyncService.CreateSoloGroupAsync(groupKey, "Example device")}, in group: {await DeviceSyncService.IsInGroupAsync(groupKey)}");
 await DeviceSyncService.KeyStore.DeleteGroupSecretAsync(groupKey);
+
+var toolCall = new JsonRpcRequest
+{
+    Id = 2,
+    Method = "tools/call",
+    Params = new CallToolRequestParams { Name = "echo", Arguments = new Dictionary<string, object> { ["text"] = "hello" } },
+};
+var mcpJson = JsonSerializer.Serialize(toolCall, McpJsonSerializerContext.Default.JsonRpcRequest);
+var readBack = JsonSerializer.Deserialize(mcpJson, McpJsonSerializerContext.Default.JsonRpcRequest)!;
+var readParams = ((JsonElement)readBack.Params!).Deserialize(McpJsonSerializerContext.Default.CallToolRequestParams)!;
+Console.WriteLine($"MCP message: {mcpJson} (read back: {readBack.Method} {readParams.Name})");
 
 ToastNotificationService.Post("Example", "All calls done.", ToastSeverity.Success);
 foreach (var toast in ToastNotificationService.Current)

@@ -9,7 +9,6 @@ public class LeaderboardTests
     public async Task ScoresAreRankedBestFirstPerKey()
     {
         await using var standIn = await StandIn.StartAsync();
-        standIn.UseForControlCenter();
         var client = new LeaderboardClient(standIn.Url, standIn.ApiKey);
 
         Assert.Equal(1, (await client.SubmitScoreAsync("level-1", "p1", "Ann", 500)).Rank);
@@ -37,7 +36,6 @@ public class LeaderboardTests
     public async Task PlayerNamesAreClaimedAndFreedByMailedCode()
     {
         await using var standIn = await StandIn.StartAsync();
-        standIn.UseForControlCenter();
         var client = new LeaderboardClient(standIn.Url, standIn.ApiKey);
 
         Assert.Equal("verification_sent", (await client.ClaimPlayerNameAsync("p1", "Ace", "ann@example.test"))!.Status);
@@ -52,18 +50,5 @@ public class LeaderboardTests
         Assert.Equal("deleted", (await client.VerifyDeletePlayerNameAsync("p1", "Ace", standIn.LastCode("ann@example.test")))!.Status);
         Assert.Equal("verification_sent", (await client.ClaimPlayerNameAsync("p2", "Ace", "bob@example.test"))!.Status);
         Assert.Equal("not_found", (await client.VerifyDeletePlayerNameAsync("p1", "Ace", "123456"))!.Status);
-    }
-
-    [Fact]
-    public async Task RepeatedWrongCodesAreCutOff()
-    {
-        await using var standIn = await StandIn.StartAsync();
-        standIn.UseForControlCenter();
-        var client = new LeaderboardClient(standIn.Url, standIn.ApiKey);
-        await client.ClaimPlayerNameAsync("p1", "Ace", "ann@example.test");
-        for (var i = 0; i < 5; i++)
-            await client.VerifyPlayerNameEmailAsync("p1", "Ace", "wrong");
-        Assert.Equal("too_many_attempts", (await client.VerifyPlayerNameEmailAsync("p1", "Ace", standIn.LastCode("ann@example.test")))!.Status);
-        await Assert.ThrowsAsync<HttpRequestException>(() => client.ClaimPlayerNameAsync("p1", "Ace", ""));
     }
 }

@@ -100,15 +100,15 @@ public class McpSerializationTests
     {
         var result = new CallToolResult
         {
-            Content = [new Content { Type = "image", Data = "iVBORw0K", MimeType = "image/png" }],
+            Content = [new Content { Type = "text", Text = "disk full" }],
             IsError = true,
         };
 
         var back = RoundTrip(result, Context.CallToolResult,
-            """{"content":[{"type":"image","data":"iVBORw0K","mimeType":"image/png"}],"isError":true}""");
+            """{"content":[{"type":"text","text":"disk full"}],"isError":true}""");
 
         var content = ((JsonElement)Assert.Single(back.Content)).Deserialize(Context.Content)!;
-        Assert.Equal(("image", "iVBORw0K", "image/png"), (content.Type, content.Data, content.MimeType));
+        Assert.Equal(("text", "disk full"), (content.Type, content.Text));
         Assert.True(back.IsError);
     }
 

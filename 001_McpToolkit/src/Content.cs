@@ -19,18 +19,4 @@ public class Content
     [JsonPropertyName("text")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public string? Text { get; init; }
-
-    /// <summary>
-    /// The base64-encoded data of an image content.
-    /// </summary>
-    [JsonPropertyName("data")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Data { get; init; }
-
-    /// <summary>
-    /// The MIME type of an image content.
-    /// </summary>
-    [JsonPropertyName("mimeType")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? MimeType { get; init; }
 }

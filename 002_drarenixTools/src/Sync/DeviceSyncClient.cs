@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 
@@ -32,7 +33,7 @@ public sealed class DeviceSyncClient
 
     // --- Group ---------------------------------------------------------------
 
-    public async Task<DeviceRegistrationResult> CreateGroupAsync(string deviceId, string deviceLabel, string ownerEmail)
+    public async Task<DeviceRegistrationResult?> CreateGroupAsync(string deviceId, string deviceLabel, string ownerEmail)
     {
         using var request = CreateRequest(HttpMethod.Post, "/sync/groups");
         request.Content = JsonContent(new { device_id = deviceId, device_label = deviceLabel, owner_email = ownerEmail });
@@ -55,14 +56,14 @@ public sealed class DeviceSyncClient
 
     // --- Pairing -------------------------------------------------------------
 
-    public async Task<PairingStartResult> StartPairingAsync(string initiatorPubKey)
+    public async Task<PairingStartResult?> StartPairingAsync(string initiatorPubKey)
     {
         using var request = CreateRequest(HttpMethod.Post, "/sync/pairing");
         request.Content = JsonContent(new { initiator_pub_key = initiatorPubKey });
         return await SendRequestAsync<PairingStartResult>(request).ConfigureAwait(false);
     }
 
-    public async Task<PairingStatusResult> GetPairingStatusAsync(string sessionToken)
+    public async Task<PairingStatusResult?> GetPairingStatusAsync(string sessionToken)
     {
         using var request = CreateRequest(HttpMethod.Get, Session(sessionToken));
         return await SendRequestAsync<PairingStatusResult>(request).ConfigureAwait(false);
@@ -75,20 +76,20 @@ public sealed class DeviceSyncClient
         await SendRequestAsync<JsonElement>(request).ConfigureAwait(false);
     }
 
-    public async Task<PairingJoinResult> JoinPairingAsync(string sessionToken, string joinerPubKey)
+    public async Task<PairingJoinResult?> JoinPairingAsync(string sessionToken, string joinerPubKey)
     {
         using var request = CreateRequest(HttpMethod.Post, Session(sessionToken) + "/join");
         request.Content = JsonContent(new { joiner_pub_key = joinerPubKey });
         return await SendRequestAsync<PairingJoinResult>(request).ConfigureAwait(false);
     }
 
-    public async Task<CollectKeyResult> CollectWrappedKeyAsync(string sessionToken)
+    public async Task<CollectKeyResult?> CollectWrappedKeyAsync(string sessionToken)
     {
         using var request = CreateRequest(HttpMethod.Get, Session(sessionToken) + "/collect");
         return await SendRequestAsync<CollectKeyResult>(request).ConfigureAwait(false);
     }
 
-    public async Task<DeviceRegistrationResult> FinalizePairingAsync(string sessionToken, string deviceId, string deviceLabel)
+    public async Task<DeviceRegistrationResult?> FinalizePairingAsync(string sessionToken, string deviceId, string deviceLabel)
     {
         using var request = CreateRequest(HttpMethod.Post, Session(sessionToken) + "/finalize");
         request.Content = JsonContent(new { device_id = deviceId, device_label = deviceLabel });
@@ -106,7 +107,7 @@ public sealed class DeviceSyncClient
         return result?.Seq;
     }
 
-    public async Task<PollMessagesResult> PollMessagesAsync(long afterSeq, int limit)
+    public async Task<PollMessagesResult?> PollMessagesAsync(long afterSeq, int limit)
     {
         using var request = CreateRequest(HttpMethod.Get, $"/sync/messages?after_seq={afterSeq}&limit={limit}");
         return await SendRequestAsync<PollMessagesResult>(request).ConfigureAwait(false);
@@ -126,21 +127,21 @@ public sealed class DeviceSyncClient
 
     private HttpRequestMessage CreateRequest(HttpMethod method, string endpoint)
     {
-        var request = new HttpRequestMessage(method, $"{_baseUrl}/wp-json/appcontrolcenter/v1{endpoint}");
+        var request = new HttpRequestMessage(method, _baseUrl + "/wp-json/appcontrolcenter/v1" + endpoint);
         request.Headers.Add("X-ACC-Key", _apiKey);
         if (!string.IsNullOrEmpty(InstallTokenProvider.Current))
             request.Headers.Add("X-ACC-Install-Token", InstallTokenProvider.Current);
         if (!string.IsNullOrEmpty(DeviceToken))
-            request.Headers.Add("Authorization", "Bearer " + DeviceToken);
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", DeviceToken);
         request.Headers.Add("User-Agent", "DeviceSyncClient/1.0");
         return request;
     }
 
     /// <summary>
-    /// Non-success statuses throw <see cref="DeviceSyncApiException"/>; an empty or malformed success
-    /// body throws HttpRequestException.
+    /// Non-success statuses throw <see cref="DeviceSyncApiException"/>; an empty success body is
+    /// default, a malformed one throws HttpRequestException.
     /// </summary>
-    private async Task<T> SendRequestAsync<T>(HttpRequestMessage request)
+    private async Task<T?> SendRequestAsync<T>(HttpRequestMessage request)
     {
         using var response = await _httpClient.SendAsync(request).ConfigureAwait(false);
         var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
@@ -149,11 +150,11 @@ public sealed class DeviceSyncClient
             throw BuildError(response.StatusCode, content);
 
         if (string.IsNullOrEmpty(content))
-            throw new HttpRequestException("Empty response from server.");
+            return default;
 
         try
         {
-            return JsonSerializer.Deserialize<T>(content, _jsonOptions)!;
+            return JsonSerializer.Deserialize<T>(content, _jsonOptions);
         }
         catch (JsonException ex)
         {
