@@ -114,7 +114,7 @@ public class AppControlCenterServiceTests
         standIn.UseForControlCenter();
         try
         {
-            AppControlCenterService.VersionOverride = "1.0.0";
+            AppControlCenterService.VersionOverride = "1.0.0-beta+1";
             var update = await AppControlCenterService.CheckForUpdatesAsync();
             Assert.NotNull(update);
             Assert.Equal("1.2.0", update.LatestVersion.Version);

@@ -1,4 +1,5 @@
 using ControlCenterStub;
+using drarenix.Tools;
 using drarenix.Tools.Consumables;
 using drarenix.Tools.Licensing;
 
@@ -81,6 +82,22 @@ public class LicensingTests
     }
 
     [Fact]
+    public async Task AStaleInstallTokenIsRefreshedOnceBeforeTheValidationIsRetried()
+    {
+        await using var standIn = await StandIn.StartAsync();
+        var store = Use(standIn, Stored(daysAgo: 4));
+        var tokens = new MemoryTokenStore { Token = "token-from-an-earlier-run" };
+        InstallTokenProvider.Store = tokens;
+
+        Assert.Equal(LicenseCheckState.Revoked, await LicenseService.EnsureValidAsync(forceOnline: true));
+        Assert.Equal(1, standIn.Center.InstallTokensIssued);
+        Assert.NotEqual("token-from-an-earlier-run", tokens.Token);
+        Assert.Equal(InstallTokenProvider.Current, tokens.Token);
+        Assert.Equal("/licenses/paddle/validate", Assert.Single(standIn.Center.LicenseCalls).Path);
+        Assert.Null(store.State);
+    }
+
+    [Fact]
     public async Task ClaimRecoveryAndPortableCallsAreRefusedWithNothingStored()
     {
         await using var standIn = await StandIn.StartAsync();
@@ -106,7 +123,7 @@ public class LicensingTests
     public async Task FreshProcessUsesTheStoredDeviceAndDeactivatesTheStoredKey()
     {
         await using var standIn = await StandIn.StartAsync();
-        var store = Use(standIn, Stored(daysAgo: 1));
+        var store = Use(standIn, Stored(daysAgo: 4));
 
         // Re-activating reuses the stored device id, so no second device slot is taken.
         Assert.Equal(LicenseActivationOutcome.InvalidKey, await LicenseService.ActivateAsync("OTHER-KEY"));

@@ -94,13 +94,13 @@ public class StorageTests
         var notes2 = Encoding.UTF8.GetBytes("second plaintext notes, longer");
         var settings = Encoding.UTF8.GetBytes("{\"theme\":\"plaintext-dark\"}");
         Assert.True(await StorageService.SaveDataAsync("notes", notes1));
-        Assert.True(await StorageService.SaveDataAsync("user settings", settings, "json"));
+        Assert.True(await StorageService.SaveDataAsync("user settings/theme", settings, "json"));
         Assert.True(await StorageService.SaveDataAsync("notes", notes2));
         Assert.Equal(notes2, await StorageService.LoadDataAsync("notes"));
-        Assert.Equal(settings, await StorageService.LoadDataAsync("user settings"));
+        Assert.Equal(settings, await StorageService.LoadDataAsync("user settings/theme"));
 
         var list = await StorageService.ListDataAsync();
-        Assert.Equal(new[] { "notes", "user settings" }, list.Select(i => i.DataKey));
+        Assert.Equal(new[] { "notes", "user settings/theme" }, list.Select(i => i.DataKey));
         Assert.Equal(("app-data", 2, notes2.Length + 28L), (list[0].ContentType, list[0].Version, list[0].SizeBytes));
         Assert.Equal(("json", 1, settings.Length + 28L), (list[1].ContentType, list[1].Version, list[1].SizeBytes));
         Assert.True(list[0].UpdatedAt > DateTime.UtcNow.AddMinutes(-5));
@@ -114,11 +114,11 @@ public class StorageTests
         Assert.True(await StorageService.DeleteDataAsync("notes"));
         Assert.False(await StorageService.DeleteDataAsync("notes"));
         Assert.Null(await StorageService.LoadDataAsync("notes"));
-        Assert.Equal(new[] { "user settings" }, (await StorageService.ListDataAsync()).Select(i => i.DataKey));
+        Assert.Equal(new[] { "user settings/theme" }, (await StorageService.ListDataAsync()).Select(i => i.DataKey));
 
         StorageService.Lock();
         Assert.False(await StorageService.SaveDataAsync("notes", notes1));
-        Assert.Null(await StorageService.LoadDataAsync("user settings"));
+        Assert.Null(await StorageService.LoadDataAsync("user settings/theme"));
         Assert.Single(standIn.Center.StoredCiphertexts(owner));
     }
 

@@ -114,6 +114,7 @@ public sealed partial class ControlCenter
 
         api.MapPut("/storage/items/{dataKey}", (HttpContext context, string dataKey, JsonElement body) =>
         {
+            dataKey = Uri.UnescapeDataString(dataKey);
             lock (_lock)
             {
                 if (SessionOwner(context) is not { } owner) return Error(401, "invalid_session");
@@ -128,6 +129,7 @@ public sealed partial class ControlCenter
 
         api.MapGet("/storage/items/{dataKey}", (HttpContext context, string dataKey) =>
         {
+            dataKey = Uri.UnescapeDataString(dataKey);
             lock (_lock)
             {
                 if (SessionOwner(context) is not { } owner) return Error(401, "invalid_session");
@@ -139,6 +141,7 @@ public sealed partial class ControlCenter
 
         api.MapDelete("/storage/items/{dataKey}", (HttpContext context, string dataKey) =>
         {
+            dataKey = Uri.UnescapeDataString(dataKey);
             lock (_lock)
             {
                 if (SessionOwner(context) is not { } owner) return Error(401, "invalid_session");

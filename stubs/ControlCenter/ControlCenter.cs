@@ -76,7 +76,7 @@ public sealed partial class ControlCenter
     partial void MapStorage(RouteGroupBuilder api);
     partial void MapSync(RouteGroupBuilder api);
 
-    /// <summary>The API key on every API call; an install token, when sent, must be one issued here.</summary>
+    /// <summary>The API key on every API call; on the licence calls an install token, when sent, must be one issued here.</summary>
     private async Task CheckKeysAsync(HttpContext context, RequestDelegate next)
     {
         if (context.Request.Path.StartsWithSegments(Prefix))
@@ -89,7 +89,7 @@ public sealed partial class ControlCenter
             var token = context.Request.Headers["X-ACC-Install-Token"].ToString();
             bool known;
             lock (_lock) known = token.Length == 0 || _installTokens.Contains(token);
-            if (!known)
+            if (!known && context.Request.Path.StartsWithSegments(Prefix + "/licenses"))
             {
                 await Error(401, "invalid_install_token").ExecuteAsync(context);
                 return;
@@ -112,8 +112,8 @@ public sealed partial class ControlCenter
             var newer = App(appId) is { } app
                 ? app.GetProperty("changelogs").EnumerateArray()
                     .Select(v => new { version = v.GetProperty("version").GetString()!, changes = v.GetProperty("changes") })
-                    .Where(v => version is null || Version.Parse(v.version) > Version.Parse(version))
-                    .OrderByDescending(v => Version.Parse(v.version))
+                    .Where(v => version is null || NumericVersion(v.version) > NumericVersion(version))
+                    .OrderByDescending(v => NumericVersion(v.version))
                     .ToArray()
                 : [];
             return Results.Json(new { versions = newer });
@@ -165,6 +165,9 @@ public sealed partial class ControlCenter
         lock (_lock) _ingested.AddRange(lines);
         return Results.Json(new { itemsReceived = lines.Length, itemsAccepted = lines.Length, errors = Array.Empty<object>() });
     }
+
+    /// <summary>A version by its numeric part: "1.0.0-beta+1" compares as 1.0.0.</summary>
+    private static Version NumericVersion(string version) => Version.Parse(version.Split('-', '+')[0]);
 
     private JsonElement? App(int appId) =>
         _content.GetProperty("apps").EnumerateArray()
