@@ -28,10 +28,17 @@ public sealed partial class ControlCenter
         Refuse(api, "/licenses/paddle/recover/confirm", Error(400, "invalid_code"));
     }
 
+    /// <summary>An install token, when sent, must be one issued here; the licence calls alone check it.</summary>
     private void Refuse(RouteGroupBuilder api, string path, IResult answer) =>
-        api.MapPost(path, (JsonElement body) =>
+        api.MapPost(path, (HttpContext context, JsonElement body) =>
         {
-            lock (_lock) _licenseCalls.Add(new LicenseCall(path, Str(body, "license_key"), Str(body, "device_id")));
+            var token = context.Request.Headers["X-ACC-Install-Token"].ToString();
+            lock (_lock)
+            {
+                if (token.Length > 0 && !_installTokens.Contains(token))
+                    return Error(401, "invalid_install_token");
+                _licenseCalls.Add(new LicenseCall(path, Str(body, "license_key"), Str(body, "device_id")));
+            }
             return answer;
         });
 }

@@ -76,24 +76,13 @@ public sealed partial class ControlCenter
     partial void MapStorage(RouteGroupBuilder api);
     partial void MapSync(RouteGroupBuilder api);
 
-    /// <summary>The API key on every API call; on the licence calls an install token, when sent, must be one issued here.</summary>
+    /// <summary>The API key on every API call.</summary>
     private async Task CheckKeysAsync(HttpContext context, RequestDelegate next)
     {
-        if (context.Request.Path.StartsWithSegments(Prefix))
+        if (context.Request.Path.StartsWithSegments(Prefix) && context.Request.Headers["X-ACC-Key"] != ApiKey)
         {
-            if (context.Request.Headers["X-ACC-Key"] != ApiKey)
-            {
-                await Error(401, "invalid_api_key").ExecuteAsync(context);
-                return;
-            }
-            var token = context.Request.Headers["X-ACC-Install-Token"].ToString();
-            bool known;
-            lock (_lock) known = token.Length == 0 || _installTokens.Contains(token);
-            if (!known && context.Request.Path.StartsWithSegments(Prefix + "/licenses"))
-            {
-                await Error(401, "invalid_install_token").ExecuteAsync(context);
-                return;
-            }
+            await Error(401, "invalid_api_key").ExecuteAsync(context);
+            return;
         }
         await next(context);
     }
@@ -109,10 +98,11 @@ public sealed partial class ControlCenter
 
         api.MapGet("/changelogs/{appId:int}", (int appId, string? version) =>
         {
+            var after = version is null ? null : NumericVersion(version);
             var newer = App(appId) is { } app
                 ? app.GetProperty("changelogs").EnumerateArray()
                     .Select(v => new { version = v.GetProperty("version").GetString()!, changes = v.GetProperty("changes") })
-                    .Where(v => version is null || NumericVersion(v.version) > NumericVersion(version))
+                    .Where(v => after is null || NumericVersion(v.version) > after)
                     .OrderByDescending(v => NumericVersion(v.version))
                     .ToArray()
                 : [];
