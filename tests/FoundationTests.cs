@@ -39,6 +39,23 @@ public class LoggerTests
         Assert.DoesNotContain("dropped", text);
         Assert.Contains(errors, e => e.Contains("boom"));
     }
+
+    [Fact]
+    public void ABareFileNameIsOpenedInTheWorkingFolder()
+    {
+        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "drarenix-tests", Guid.NewGuid().ToString())).FullName;
+        var previous = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = folder;
+        try
+        {
+            Logger.Setup("BareName", "bare.log");
+            Logger.Log("kept");
+            Logger.Quit();
+        }
+        finally { Logger.Quit(); Environment.CurrentDirectory = previous; }
+
+        Assert.Contains("kept", File.ReadAllText(Path.Combine(folder, "bare.log")));
+    }
 }
 
 public class CompressionTests

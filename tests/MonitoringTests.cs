@@ -51,6 +51,7 @@ public class MonitoringTests
             Assert.False(Monitoring.SendAppEvent("Opened"));
             Monitoring.TrackFeatureUsed("Export");
             Monitoring.SendAppException(new InvalidOperationException("boom"));
+            Assert.False(Monitoring.SendBenchmarkMetrics("cpu", "none", 10, 2, 8, false, 1, 5, 1, 3, 60, 0, 0, 1, 1, 2, 0, 0, 0.5, "1.0.0"));
             await Monitoring.Shutdown();
             await Task.Delay(300);
             Assert.Empty(standIn.Center.Posts);

@@ -50,7 +50,7 @@ namespace McpToolkit
                 IsExtensionData = false,
                 NumberHandling = null,
                 PropertyName = "Subscribe",
-                JsonPropertyName = "Subscribe",
+                JsonPropertyName = "subscribe",
                 AttributeProviderFactory = static () => typeof(global::McpToolkit.ServerResourcesCapabilities).GetProperty("Subscribe", global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.NonPublic | global::System.Reflection.BindingFlags.Instance, binder: null, typeof(global::System.Nullable<bool>), global::System.Array.Empty<global::System.Type>(), modifiers: null),
             };
 
@@ -90,7 +90,7 @@ namespace McpToolkit
             writer.WriteStartObject();
             if (value.Subscribe is { } __value_Subscribe)
             {
-                writer.WritePropertyName(PropName_Subscribe);
+                writer.WritePropertyName(PropName_subscribe);
                 global::System.Text.Json.JsonSerializer.Serialize(writer, __value_Subscribe, NullableBoolean);
             }
 

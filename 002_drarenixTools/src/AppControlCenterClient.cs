@@ -10,6 +10,8 @@ namespace drarenix.Tools;
 /// </summary>
 public sealed class AppControlCenterClient
 {
+    // One HttpClient for all instances: the service builds a client per call and none is disposed.
+    private static readonly HttpClient SharedHttpClient = new();
     private readonly HttpClient _httpClient;
     private readonly string _baseUrl;
     private readonly string _apiKey;
@@ -27,7 +29,7 @@ public sealed class AppControlCenterClient
         // Only null is rejected. An empty key is accepted and sent as-is in X-ACC-Key.
         _apiKey = apiKey ?? throw new ArgumentNullException(nameof(apiKey));
         _appId = appId;
-        _httpClient = new HttpClient();
+        _httpClient = SharedHttpClient;
         // These options apply only when reading responses. Case-insensitive matching tolerates
         // server casing that differs from the JsonPropertyName names.
         _jsonOptions = new JsonSerializerOptions

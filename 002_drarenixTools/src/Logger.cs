@@ -38,8 +38,9 @@ public static class Logger
     {
       try
       {
-        // StreamWriter fails if the directory does not exist, so it is created first.
-        Directory.CreateDirectory(Path.GetDirectoryName(customLogPath)!);
+        // StreamWriter fails if the directory does not exist, so it is created first. A bare file
+        // name lies in the working folder.
+        Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(customLogPath))!);
 
         // An oversized file is deleted only at setup and only when the level is above Trace, so a
         // trace session keeps its whole history.

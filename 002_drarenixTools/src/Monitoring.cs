@@ -215,8 +215,9 @@ public static class Monitoring
         string appVersion,
         int simScore = 0)
   {
-    // Returns false before startup. Timings are sent as separate metrics, not as event properties.
-    if (_appInsights == null) return false;
+    // Returns false before startup or without consent. Timings are sent as separate metrics, not
+    // as event properties.
+    if (_appInsights == null || !ConsentGiven()) return false;
 
     try
     {
@@ -264,6 +265,12 @@ public static class Monitoring
   {
     bool wroteLeaderboard = false;
 
+    // Set before the final event is tracked, so that event carries it.
+    if (_appInsights is not null)
+      _appInsights.Context.GlobalProperties["ai.user.id"] = !string.IsNullOrEmpty(UserId)
+        ? UserId
+        : (Environment.UserName + Environment.MachineName).GetHashCode().ToString();
+
     if (ConsentGiven())
     {
       var props = new Dictionary<string, string>();
@@ -274,10 +281,6 @@ public static class Monitoring
 
     if (_appInsights is not null)
     {
-      _appInsights.Context.GlobalProperties["ai.user.id"] = !string.IsNullOrEmpty(UserId)
-        ? UserId
-        : (Environment.UserName + Environment.MachineName).GetHashCode().ToString();
-
       // The flush waits at most two seconds. The client is cleared only after a flush completes,
       // so if it throws, the client stays set.
       var cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(2));

@@ -86,11 +86,11 @@ public static class ConsumableService
             // call leaves any earlier state untouched.
             var state = new ConsumableState { AccountKey = accountKey };
             ApplyBalances(state, result);
+            // Unlike the refresh path, a save failure here is caught below and reported as false,
+            // before _state is replaced.
+            await store.SaveAsync(state).ConfigureAwait(false);
             _state = state;
             _stateLoaded = true;
-            // Unlike the refresh path, a save failure here is caught below and reported as false,
-            // even though _state was already replaced.
-            await store.SaveAsync(state).ConfigureAwait(false);
             RaiseBalancesChanged();
             Logger.Log("[Consumables] Activated.", LogLevel.Normal);
             return true;

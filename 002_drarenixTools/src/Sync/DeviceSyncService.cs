@@ -178,12 +178,13 @@ namespace drarenix.Tools.Sync
                 return null;
             }
 
+            EphemeralKeyPair? ephemeral = null;
             try
             {
                 var client = new DeviceSyncClient(BaseUrl, ApiKey) { DeviceToken = secret.DeviceToken };
                 // A fresh key pair per session; its public half goes both to the relay and into
                 // the QR, so the joiner can derive the same wrap key.
-                var ephemeral = SyncCryptography.GenerateEphemeralKeyPair();
+                ephemeral = SyncCryptography.GenerateEphemeralKeyPair();
                 var start = await client.StartPairingAsync(ephemeral.PublicKeyBase64).ConfigureAwait(false);
                 if (start is null)
                 {
@@ -204,6 +205,7 @@ namespace drarenix.Tools.Sync
             }
             catch (Exception ex)
             {
+                ephemeral?.Dispose();
                 Logger.Log("[Sync] BeginAddDeviceAsync failed: " + ex.Message);
                 return null;
             }
