@@ -59,9 +59,9 @@ public class WindowHelper
     /// </summary>
     public static double GetRasterizationScaleForElement(UIElement? element)
     {
-        // M11 is the horizontal device scale. At 150% scaling it is 1.5. Elements that are not
-        // connected to a presentation source get 1.
-        return System.Windows.PresentationSource.FromVisual(element)?.CompositionTarget?.TransformToDevice.M11 ?? 1d;
+        // M11 is the horizontal device scale. At 150% scaling it is 1.5. A null element, or one
+        // that is not connected to a presentation source, gets 1.
+        return element is null ? 1d : System.Windows.PresentationSource.FromVisual(element)?.CompositionTarget?.TransformToDevice.M11 ?? 1d;
     }
 
     public static DirectoryInfo GetAppLocalFolder()

@@ -48,7 +48,10 @@ public sealed class ToastHost : UserControl
         root.Children.Add(_list);
         Content = root;
 
-        ToastNotificationService.ToastsChanged += OnToastsChanged;
+        // Subscribed only while loaded, so the static event does not keep a closed window's host,
+        // cards and timers alive; a reload catches up on the changes it missed.
+        Loaded += (_, _) => { ToastNotificationService.ToastsChanged += OnToastsChanged; Rebuild(); };
+        Unloaded += (_, _) => ToastNotificationService.ToastsChanged -= OnToastsChanged;
 
         // Applied once here so the list already sits in the configured corner before the first
         // toast arrives.
@@ -216,9 +219,9 @@ public sealed class ToastHost : UserControl
     }
 
     /// <summary>
-    /// Aktualisiert die bestehende Karte inplace (Text + Progress-Werte), wenn sich die
+    /// Aktualisiert die bestehende Karte inplace (Titel, Text + Progress-Werte), wenn sich die
     /// strukturelle Form nicht aendert (gleiches IsProgress, gleiche Abbrechen-Option,
-    /// gleiche Severity). Andernfalls wird <c>false</c> geliefert und die Karte neu gebaut.
+    /// gleiche Severity, Titel vorhanden oder nicht). Andernfalls wird <c>false</c> geliefert und die Karte neu gebaut.
     /// </summary>
     private static bool TryUpdateCardContent(Border card, ToastEntry toast)
     {
@@ -230,14 +233,20 @@ public sealed class ToastHost : UserControl
         }
 
         bool hasCancellation = toast.CancellationAction != null;
-        // These three values decide which controls exist (spinner or icon, progress bar, cancel or
+        // These values decide which controls exist (spinner or icon, title, progress bar, cancel or
         // close button) and the accent colour, so any change needs fresh content rather than a
         // text update.
         if (state.IsProgress != toast.IsProgress ||
             state.HasCancellation != hasCancellation ||
-            state.Severity != toast.Severity)
+            state.Severity != toast.Severity ||
+            (state.TitleText is null) != string.IsNullOrWhiteSpace(toast.Title))
         {
             return false;
+        }
+
+        if (state.TitleText is not null)
+        {
+            state.TitleText.Text = toast.Title;
         }
 
         state.MessageText.Text = toast.Message;
