@@ -221,7 +221,8 @@ public sealed class ToastHost : UserControl
     /// <summary>
     /// Aktualisiert die bestehende Karte inplace (Titel, Text + Progress-Werte), wenn sich die
     /// strukturelle Form nicht aendert (gleiches IsProgress, gleiche Abbrechen-Option,
-    /// gleiche Severity, Titel vorhanden oder nicht). Andernfalls wird <c>false</c> geliefert und die Karte neu gebaut.
+    /// gleiche Severity, Titel vorhanden oder nicht). Andernfalls wird <c>false</c> geliefert
+    /// und die Karte neu gebaut.
     /// </summary>
     private static bool TryUpdateCardContent(Border card, ToastEntry toast)
     {
